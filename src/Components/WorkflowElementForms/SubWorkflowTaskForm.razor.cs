@@ -1,0 +1,9 @@
+using Velranex.Workflow.Editor.Views.Components.WorkflowElementForms.Base;
+using Velranex.Workflow.Models.WorkflowElements.Template;
+
+namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
+{
+    public partial class SubWorkflowTaskForm : WorfklowTaskFormBase<SubWorkflowTask>
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Velranex.Core.Interfaces.Language;
+using Velranex.Workflow.Editor.Views.Components.Dialogs;
+using Velranex.Workflow.Editor.Views.Shared;
+using Velranex.Workflow.Models.WorkflowElements.Template;
+using Velranex.Workflow.Shared;
+using MudBlazor;
+
+namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms;
+
+/// <summary>
+/// Form for a plain element. It shows only the shared element fields from the base class.
+/// </summary>
+public class WorkflowElementForm : WorkflowElementFormBase<WorkflowElement>
+{
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    {
+        __builder.AddContent(0, this.WorkflowElementFormBaseProperties);
+    }
+}

@@ -1,0 +1,16 @@
+using Velranex.Workflow.Editor.Views.Components.Dialogs;
+using Velranex.Workflow.Editor.Views.Shared;
+using Velranex.Workflow.Models.WorkflowElements.Template;
+
+namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms;
+
+/// <summary>
+/// Form for a plain step. It shows only the shared step fields provided by the base class.
+/// </summary>
+public class WorkflowStepForm : WorkflowStepFormBase<WorkflowStep>
+{
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    {
+        __builder.AddContent(0, this.WorkflowStepFormBaseProperties);
+    }
+}
