@@ -1,6 +1,5 @@
 using Velranex.Core.Interfaces.Services;
 using Velranex.Core.Models.Language;
-using Velranex.Core.Shared.Enums;
 using Velranex.Core.Views.Helpers;
 using Velranex.Workflow.Editor.Models.Language;
 using Velranex.Workflow.Editor.Models.UI;

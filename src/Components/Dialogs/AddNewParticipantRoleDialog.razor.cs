@@ -114,7 +114,7 @@ public class AddNewParticipantRoleDialog : ComponentBase
         DialogOptions options = new()
         {
             CloseOnEscapeKey = false,
-            DisableBackdropClick = true,
+            BackdropClick = false,
             Position = DialogPosition.TopCenter,
             CloseButton = false,
             MaxWidth = MaxWidth.Large

@@ -100,7 +100,7 @@ namespace Velranex.Workflow.Editor.Views.Components.Dialogs
             var options = new DialogOptions()
             {
                 CloseOnEscapeKey = false,
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 Position = DialogPosition.TopCenter,
                 CloseButton = false,
                 MaxWidth = MaxWidth.Small

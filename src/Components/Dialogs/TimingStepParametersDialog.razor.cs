@@ -107,7 +107,7 @@ public class TimingStepParametersDialog : ComponentBase
         MudDialog.SetOptions(new DialogOptions
         {
             CloseOnEscapeKey = false,
-            DisableBackdropClick = true,
+            BackdropClick = false,
             Position = DialogPosition.TopCenter,
             CloseButton = false,
             MaxWidth = MaxWidth.Small

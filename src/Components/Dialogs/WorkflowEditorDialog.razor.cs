@@ -116,7 +116,7 @@ public class WorkflowEditorDialog : ComponentBase
             FullWidth = true,
             CloseButton = false,
             FullScreen = true,
-            DisableBackdropClick = true
+            BackdropClick = false
         });
     }
 }

@@ -3,7 +3,6 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using Velranex.Core.Models.Options;
     using Velranex.Core.Validators.Base;
     using Velranex.Workflow.Editor.Models.Language;
     using Velranex.Workflow.Editor.Validators;

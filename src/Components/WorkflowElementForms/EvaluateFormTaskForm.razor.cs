@@ -1,4 +1,3 @@
-using Velranex.Workflow.Editor.Models.EditorModels;
 using Velranex.Workflow.Editor.Validators;
 using Velranex.Workflow.Models.WorkflowElements;
 using Velranex.Workflow.Models.WorkflowElements.Template;

@@ -1,5 +1,4 @@
 using Velranex.Core.Models.General.Popup;
-using Velranex.Core.Shared.General.Extensions;
 using Velranex.Core.Views.ViewLogic;
 using Velranex.Workflow.Editor.Models.Language;
 using Velranex.Workflow.Editor.Validators;

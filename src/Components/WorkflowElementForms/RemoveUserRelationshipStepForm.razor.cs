@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Velranex.Workflow.Editor.Views.Components.WorkflowElementForms.Base;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 using Velranex.Workflow.Editor.Validators;
 using Velranex.Core.Validators.Base;

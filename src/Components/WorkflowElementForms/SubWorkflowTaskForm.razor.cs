@@ -1,4 +1,3 @@
-using Velranex.Workflow.Editor.Views.Components.WorkflowElementForms.Base;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 
 namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Velranex.Core.Validators.Base;
 using Velranex.Workflow.Editor.Validators;
 using Velranex.Workflow.Editor.Views.Components.Dialogs;
-using Velranex.Workflow.Editor.Views.Shared;
 using Velranex.Workflow.Models.ModelResults;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 using Velranex.Workflow.Shared;

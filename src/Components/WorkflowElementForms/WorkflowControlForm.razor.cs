@@ -1,5 +1,4 @@
 using Velranex.Workflow.Editor.Views.Components.Dialogs;
-using Velranex.Workflow.Editor.Views.Shared;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 
 namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms;

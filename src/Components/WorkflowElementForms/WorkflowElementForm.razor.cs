@@ -1,6 +1,4 @@
-using Velranex.Core.Interfaces.Language;
 using Velranex.Workflow.Editor.Views.Components.Dialogs;
-using Velranex.Workflow.Editor.Views.Shared;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 using Velranex.Workflow.Shared;
 using MudBlazor;
