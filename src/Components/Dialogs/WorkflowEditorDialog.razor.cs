@@ -68,7 +68,7 @@ public class WorkflowEditorDialog : ComponentBase
         __builder.AddAttribute(6, "DialogActions", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
         {
             __builder2.OpenComponent<MudButton>(7);
-            __builder2.AddAttribute(8, "DisableElevation", true);
+            __builder2.AddAttribute(8, "DropShadow", false);
             __builder2.AddAttribute(9, "Variant", Variant.Filled);
             __builder2.AddAttribute(10, "Color", Color.Primary);
             __builder2.AddAttribute(11, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, (System.Func<System.Threading.Tasks.Task>)Save));
@@ -80,7 +80,7 @@ public class WorkflowEditorDialog : ComponentBase
             __builder2.CloseComponent();
             __builder2.AddMarkupContent(14, "\r\n        ");
             __builder2.OpenComponent<MudButton>(15);
-            __builder2.AddAttribute(16, "DisableElevation", true);
+            __builder2.AddAttribute(16, "DropShadow", false);
             __builder2.AddAttribute(17, "Variant", Variant.Filled);
             __builder2.AddAttribute(18, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, (System.Action)Close));
             __builder2.AddAttribute(19, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder3) =>

@@ -59,8 +59,8 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
                     paperBuilder.AddAttribute(18, "Margin", (object)Margin.Dense);
                     // Matched against the item values; a stored role absent from ParticipantRoles
                     // has no item to show as selected.
-                    paperBuilder.AddAttribute(19, "SelectedValue", (object)Component.PatientRole);
-                    paperBuilder.AddAttribute(20, "SelectedValueChanged", EventCallback.Factory.Create<string>(this, (string value) => { Component.PatientRole = value; }));
+                    paperBuilder.AddAttribute(19, "Value", (object)Component.PatientRole);
+                    paperBuilder.AddAttribute(20, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => { Component.PatientRole = value; }));
                     paperBuilder.AddAttribute(21, "ChildContent", (RenderFragment)(selectBuilder =>
                     {
                         // With null roles the select stays empty and a required role cannot be

@@ -128,7 +128,7 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
                     paperContent.AddAttribute(66, "Color", Color.Primary);
                     paperContent.AddAttribute(67, "FullWidth", true);
                     paperContent.AddAttribute(68, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(AddPrevId)));
-                    paperContent.AddAttribute(69, "DisableElevation", true);
+                    paperContent.AddAttribute(69, "DropShadow", false);
                     paperContent.AddAttribute(70, "ChildContent", new RenderFragment(buttonContent =>
                     {
                         buttonContent.AddContent(71, Localization.GetString<WorkflowEditorLanguageModel>(x => x.NodeElements.JoinControlElement.AddNewBranch));

@@ -56,8 +56,8 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
             // more attributes without renumbering the rest.
             builder.OpenComponent<MudCheckBox<bool>>(10);
             builder.AddAttribute(11, "Class", "my-3");
-            builder.AddAttribute(12, "CheckedChanged", EventCallback.Factory.Create<bool>(this, SkippableChanged));
-            builder.AddAttribute(13, "Checked", Component.Skippable);
+            builder.AddAttribute(12, "ValueChanged", EventCallback.Factory.Create<bool>(this, SkippableChanged));
+            builder.AddAttribute(13, "Value", Component.Skippable);
             // Class is set twice with the same value; both must stay equal or the later one
             // decides.
             builder.AddAttribute(14, "Class", "my-3");

@@ -30,11 +30,13 @@ public class PopupService(IDialogService dialogService, ISnackbar snackbar, ILoc
     /// </summary>
     public async Task<DialogResult?> ShowDialog<TComponent>(string? title, Dictionary<string, object> parameters) where TComponent : IComponent
     {
-        var dialogParameters = new DialogParameters();
-        foreach (var parameter in parameters)
-            dialogParameters.Add(parameter.Key, parameter.Value);
-
-        var dialog = await dialogService.ShowAsync<TComponent>(title, dialogParameters);
+        var options = new DialogOptions();
+        var dialog = await dialogService.ShowAsync<PopupDialog>(title, new DialogParameters
+        {
+            { nameof(PopupDialog.Type), typeof(TComponent) },
+            { nameof(PopupDialog.Parameters), parameters },
+            { nameof(PopupDialog.Options), options }
+        }, options);
         return await dialog.Result;
     }
 
