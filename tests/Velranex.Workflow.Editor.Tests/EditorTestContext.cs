@@ -1,6 +1,8 @@
 using Blazor.Diagrams;
 using Blazor.Diagrams.Components;
+using Blazor.Diagrams.Core.Events;
 using Blazor.Diagrams.Core.Geometry;
+using Blazor.Diagrams.Core.Models;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
@@ -9,6 +11,7 @@ using Velranex.Core.Interfaces.Plugin;
 using Velranex.Core.Interfaces.Services;
 using Velranex.Core.Views.ViewLogic;
 using Velranex.Workflow.Editor.Views.Components;
+using Velranex.Workflow.Editor.Views.DiagramModels;
 using Velranex.Workflow.Editor.Views.DiagramModels.WorkflowElementNodes;
 using Velranex.Workflow.Editor.Views.Helpers;
 using Velranex.Workflow.Interfaces;
@@ -58,6 +61,22 @@ public abstract class EditorTestContext : BunitContext, IDisposable
 
     protected static WorkflowElementNode NodeOf(IRenderedComponent<WorkflowEditor> editor, WorkflowElement element) =>
         DiagramOf(editor).Nodes.OfType<WorkflowElementNode>().Single(x => x.Element == element);
+
+    protected static TPort Port<TPort>(WorkflowElementNode node, int index = 0) where TPort : WorkflowPort =>
+        node.Ports.OfType<TPort>().ElementAt(index);
+
+    /// <summary>
+    /// Drags a new link from one port and drops it on another, as the canvas does.
+    /// </summary>
+    protected static Task Drag(IRenderedComponent<WorkflowEditor> editor, PortModel from, PortModel to)
+    {
+        var pointer = new PointerEventArgs(0, 0, 0, 1, false, false, false, 1, 1, 1, 0, 0, 0, "mouse", true);
+        return editor.InvokeAsync(() =>
+        {
+            DiagramOf(editor).TriggerPointerDown(from, pointer);
+            DiagramOf(editor).TriggerPointerUp(to, pointer);
+        });
+    }
 
     protected static void ClickPalette(IRenderedComponent<WorkflowEditor> editor, string stepType) =>
         editor.FindAll("button").First(x => x.TextContent.Trim() == stepType).Click();
