@@ -1,5 +1,4 @@
 using Velranex.Workflow.Editor.Validators;
-using Velranex.Workflow.Models.WorkflowElements;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
