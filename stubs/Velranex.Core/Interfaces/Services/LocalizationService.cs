@@ -18,5 +18,8 @@ public class LocalizationService : ILocalizationService
 
     public string GetEnumAsString(Enum value) => value.ToString();
 
-    public string ChoseLanguage() => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+    /// <summary>
+    /// The current UI culture's language; English where the culture is the invariant one.
+    /// </summary>
+    public string ChoseLanguage() => CultureInfo.CurrentUICulture.Equals(CultureInfo.InvariantCulture) ? "en" : CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
 }
