@@ -6,6 +6,7 @@ using Blazor.Diagrams.Core.Models.Base;
 using Blazor.Diagrams.Options;
 using FluentValidation;
 using Microsoft.AspNetCore.Components;
+using Microsoft.JSInterop;
 using Velranex.Core.Interfaces.Services;
 using Velranex.Core.Models.General.Popup;
 using Velranex.Core.Shared.General;
@@ -41,9 +42,16 @@ public partial class WorkflowEditor
     [Inject]
     private PopupService PopupService { get; set; }
 
+    [Inject]
+    private IJSRuntime JSRuntime { get; set; }
+
     private BlazorDiagram Diagram { get; set; }
 
     private WorkflowElementNode selectedNode;
+
+    private ElementReference canvasArea;
+
+    private bool canvasShown;
 
     protected override void OnInitialized()
     {
@@ -66,6 +74,21 @@ public partial class WorkflowEditor
         Diagram.SelectionChanged += OnSelectionChanged;
 
         DrawTemplate();
+    }
+
+    /// <summary>
+    /// The diagram measures its canvas, and the ports against it, when the canvas first renders;
+    /// measured while an opening dialog around the editor still scales it, every link would be
+    /// drawn off its ports. So the canvas is shown once those animations have ended.
+    /// </summary>
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (!firstRender)
+            return;
+        await using var module = await JSRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/Velranex.Workflow.Editor/Components/WorkflowEditor.razor.js");
+        await module.InvokeVoidAsync("animationsFinished", canvasArea);
+        canvasShown = true;
+        StateHasChanged();
     }
 
     /// <summary>
