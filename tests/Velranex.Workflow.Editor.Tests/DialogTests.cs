@@ -23,18 +23,26 @@ public class DialogTests : EditorTestContext
         return provider.InvokeAsync(() => popupService.ShowDialog<TDialog>(null, new Dictionary<string, object> { { parameterName, value } }));
     }
 
-    private void Click(string text) => provider.FindAll("button").Last(x => x.TextContent.Trim() == text).Click();
+    /// <summary>
+    /// Waits for the button, since a dialog opened by an earlier click may not have rendered yet.
+    /// </summary>
+    private Task Click(string text)
+    {
+        AngleSharp.Dom.IElement button = null;
+        provider.WaitForAssertion(() => button = provider.FindAll("button").Last(x => x.TextContent.Trim() == text));
+        return button.ClickAsync();
+    }
 
     /// <summary>
     /// The dialogs read the validity that MudForm reports after its validation delay.
     /// </summary>
-    private void SaveValid()
+    private Task SaveValid()
     {
         provider.WaitForAssertion(() => Assert.All(provider.FindComponents<MudForm>(), x => Assert.True(x.Instance.IsValid)));
-        Click("Save");
+        return Click("Save");
     }
 
-    private void Type(int index, string text) => provider.FindAll(".mud-dialog input:not([type=hidden])")[index].Change(text);
+    private Task Type(int index, string text) => provider.WaitForElements(".mud-dialog input:not([type=hidden])")[index].ChangeAsync(text);
 
     [Fact]
     public async Task AddNewParticipantRoleDialog_AddsARole_RefusesADuplicateOrAnEmptyName_AndCancelsWithoutChange()
@@ -42,19 +50,19 @@ public class DialogTests : EditorTestContext
         var template = new WorkflowTemplate { ParticipantRoles = { { "Nurse", WorkflowRoleHint.Staff } } };
 
         var added = Open<AddNewParticipantRoleDialog>("WorkflowTemplate", template);
-        Type(0, "Patient");
-        SaveValid();
+        await Type(0, "Patient");
+        await SaveValid();
         Assert.False((await added.WaitAsync(timeout)).Canceled);
         Assert.Equal(WorkflowRoleHint.None, template.ParticipantRoles["Patient"]);
 
         var refused = Open<AddNewParticipantRoleDialog>("WorkflowTemplate", template);
-        Type(0, "Nurse");
-        SaveValid();
+        await Type(0, "Nurse");
+        await SaveValid();
         Assert.Contains(Snackbar.ShownSnackbars, x => x.Severity == Severity.Warning);
-        Type(0, "");
-        Click("Save");
+        await Type(0, "");
+        await Click("Save");
         Assert.False(refused.IsCompleted);
-        Click("Cancel");
+        await Click("Cancel");
         Assert.True((await refused.WaitAsync(timeout)).Canceled);
         Assert.Equal(new[] { "Nurse", "Patient" }, template.ParticipantRoles.Keys);
         Assert.Equal(WorkflowRoleHint.Staff, template.ParticipantRoles["Nurse"]);
@@ -68,29 +76,29 @@ public class DialogTests : EditorTestContext
         var form = Render<NotificationTemplateStepForm>(p => p.Add(x => x.Component, step));
 
         form.Find(".border-dashed button").Click();
-        Type(0, "dose");
-        Type(1, "The dose in mg");
-        SaveValid();
+        await Type(0, "dose");
+        await Type(1, "The dose in mg");
+        await SaveValid();
         form.WaitForAssertion(() => Assert.Equal("The dose in mg", step.ManualParameters["dose"]));
 
         var duplicate = Open<ManualParametersDialog>("NotificationTemplateStep", step);
-        Type(0, "dose");
-        Type(1, "Other");
-        SaveValid();
+        await Type(0, "dose");
+        await Type(1, "Other");
+        await SaveValid();
         Assert.Contains(Snackbar.ShownSnackbars, x => x.Severity == Severity.Warning);
-        Type(0, "unit");
-        Type(1, "The unit");
-        Click("Cancel");
+        await Type(0, "unit");
+        await Type(1, "The unit");
+        await Click("Cancel");
         Assert.True((await duplicate.WaitAsync(timeout)).Canceled);
         Assert.Equal(new[] { "dose" }, step.ManualParameters.Keys);
 
         form.Render();
         form.Find(".mud-input-adornment button").Click();
-        Click("Cancel");
+        await Click("Cancel");
         form.WaitForAssertion(() => Assert.Empty(provider.FindAll(".mud-dialog")));
         Assert.True(step.ManualParameters.ContainsKey("dose"));
         form.Find(".mud-input-adornment button").Click();
-        Click("Ok");
+        await Click("Ok");
         form.WaitForAssertion(() => Assert.Empty(step.ManualParameters));
     }
 
@@ -100,16 +108,16 @@ public class DialogTests : EditorTestContext
         var step = new TimingStep { Parameters = new Dictionary<string, object> { { "ElementId", 3 }, { "TimeSelector", "weekday" }, { "Other", 1 } } };
 
         var saved = Open<TimingStepParametersDialog>("TimingStep", step);
-        Type(0, "5");
-        Type(1, "");
-        Type(2, "08:00");
-        Click("Save");
+        await Type(0, "5");
+        await Type(1, "");
+        await Type(2, "08:00");
+        await Click("Save");
         await saved.WaitAsync(timeout);
         Assert.Equal(new Dictionary<string, object> { { "ElementId", 5 }, { "FixedTime", "08:00" } }, step.Parameters);
 
         var canceled = Open<TimingStepParametersDialog>("TimingStep", step);
-        Type(2, "09:00");
-        Click("Cancel");
+        await Type(2, "09:00");
+        await Click("Cancel");
         Assert.True((await canceled.WaitAsync(timeout)).Canceled);
         Assert.Equal("08:00", step.Parameters["FixedTime"]);
     }
@@ -119,21 +127,21 @@ public class DialogTests : EditorTestContext
     {
         var template = new WorkflowTemplate();
         var dialog = Open<WorkflowEditorDialog>("WorkflowTemplate", template);
-        Click(nameof(StepTypes.StartStep));
-        Click(nameof(StepTypes.DispenseMdpWfTask));
+        await Click(nameof(StepTypes.StartStep));
+        await Click(nameof(StepTypes.DispenseMdpWfTask));
 
-        Click("Save");
+        await Click("Save");
         Assert.Empty(TemplateService.Created);
 
         var task = (DispenseMdpWfTask)template.Elements[1];
         foreach (var (label, role) in new[] { ("Assignee role", "Nurse"), ("Patient role", "Patient") })
             await provider.InvokeAsync(() => provider.FindComponents<MudSelect<string>>().Single(x => x.Instance.Label == label).Instance.ValueChanged.InvokeAsync(role));
         Assert.Equal(("Nurse", "Patient"), (task.AssigneeRole, task.PatientRole));
-        Click("Save");
+        await Click("Save");
         Assert.Same(template, Assert.Single(TemplateService.Created));
         Assert.Contains(Snackbar.ShownSnackbars, x => x.Severity == Severity.Success);
 
-        Click("Close");
+        await Click("Close");
         Assert.False((await dialog.WaitAsync(timeout)).Canceled);
     }
 }

@@ -29,6 +29,9 @@ public abstract class EditorTestContext : BunitContext, IDisposable
 
     protected EditorTestContext()
     {
+        // MudBlazor's popover queue renders from the thread pool, so events are awaited and waits
+        // allow for a busy machine.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(5);
         JSInterop.Mode = JSRuntimeMode.Loose;
         JSInterop.Setup<Rectangle>("ZBlazorDiagrams.getBoundingClientRect", _ => true).SetResult(new Rectangle(0, 0, 1000, 800));
         Services.AddMudServices();
@@ -78,8 +81,8 @@ public abstract class EditorTestContext : BunitContext, IDisposable
         });
     }
 
-    protected static void ClickPalette(IRenderedComponent<WorkflowEditor> editor, string stepType) =>
-        editor.FindAll("button").First(x => x.TextContent.Trim() == stepType).Click();
+    protected static Task ClickPalette(IRenderedComponent<WorkflowEditor> editor, string stepType) =>
+        editor.FindAll("button").First(x => x.TextContent.Trim() == stepType).ClickAsync();
 }
 
 /// <summary>

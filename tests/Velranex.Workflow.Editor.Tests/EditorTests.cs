@@ -38,13 +38,13 @@ public class EditorTests : EditorTestContext
     }
 
     [Fact]
-    public void Palette_AddsEveryElementTypeAsItsNode_AndRemovingTheNodeRemovesTheElement()
+    public async Task Palette_AddsEveryElementTypeAsItsNode_AndRemovingTheNodeRemovesTheElement()
     {
         var template = new WorkflowTemplate();
         var editor = RenderEditor(template);
 
         foreach (var stepType in Enum.GetValues<StepTypes>())
-            ClickPalette(editor, stepType.ToString());
+            await ClickPalette(editor, stepType.ToString());
 
         Assert.Equal(Enum.GetValues<StepTypes>().Select(x => x.ToString()), template.Elements.Select(x => x.GetType().Name));
         Assert.Equal(Enumerable.Range(1, 17), template.Elements.Select(x => x.ElementId!.Value));
@@ -70,7 +70,7 @@ public class EditorTests : EditorTestContext
         var template = new WorkflowTemplate();
         var editor = RenderEditor(template);
         foreach (var stepType in new[] { StepTypes.StartStep, StepTypes.ManualTask, StepTypes.ForkControl, StepTypes.JoinControl, StepTypes.EndStep })
-            ClickPalette(editor, stepType.ToString());
+            await ClickPalette(editor, stepType.ToString());
         var start = (StartStep)template.Elements[0];
         var task = (ManualTask)template.Elements[1];
         var fork = (ForkControl)template.Elements[2];
@@ -125,8 +125,8 @@ public class EditorTests : EditorTestContext
     {
         var template = new WorkflowTemplate { ParticipantRoles = { { "Nurse", WorkflowRoleHint.Staff } } };
         var editor = RenderEditor(template);
-        ClickPalette(editor, nameof(StepTypes.ManualTask));
-        ClickPalette(editor, nameof(StepTypes.StartStep));
+        await ClickPalette(editor, nameof(StepTypes.ManualTask));
+        await ClickPalette(editor, nameof(StepTypes.StartStep));
         var task = (ManualTask)template.Elements[0];
         var node = NodeOf(editor, task);
 
@@ -136,9 +136,9 @@ public class EditorTests : EditorTestContext
         Assert.Same(task, form.Instance.Component);
         Assert.Equal(new[] { "Nurse" }, form.Instance.ParticipantRoles);
         editor.WaitForAssertion(() => Assert.False(node.Valid));
-        form.FindAll("textarea")[1].Change("Ask the patient");
-        form.FindAll("textarea")[0].Change("Check-up");
-        form.Find("input[type=checkbox]").Change(true);
+        await form.FindAll("textarea")[1].ChangeAsync("Ask the patient");
+        await form.FindAll("textarea")[0].ChangeAsync("Check-up");
+        await form.Find("input[type=checkbox]").ChangeAsync(true);
         Assert.Equal("Ask the patient", task.Task);
         Assert.True(task.Skippable);
         Assert.Equal("Check-up", node.Title.Values.Single());
@@ -158,8 +158,8 @@ public class EditorTests : EditorTestContext
         var editor = Render<WorkflowEditor>(p => p
             .Add(x => x.WorkflowTemplate, template)
             .Add(x => x.WorkflowTemplateChanged, value => saved = value));
-        ClickPalette(editor, nameof(StepTypes.StartStep));
-        ClickPalette(editor, nameof(StepTypes.ManualTask));
+        await ClickPalette(editor, nameof(StepTypes.StartStep));
+        await ClickPalette(editor, nameof(StepTypes.ManualTask));
         var task = (ManualTask)template.Elements[1];
         task.AssigneeRole = "Nurse";
 

@@ -38,13 +38,13 @@ public class ForkJoinTests : EditorTestContext
     {
         var template = new WorkflowTemplate();
         var editor = RenderEditor(template);
-        ClickPalette(editor, nameof(StepTypes.ForkControl));
+        await ClickPalette(editor, nameof(StepTypes.ForkControl));
         var fork = (ForkControl)template.Elements[0];
         var node = (ForkControlNode)NodeOf(editor, fork);
         var form = editor.FindComponent<ForkControlForm>();
 
         for (int i = 0; i < 3; i++)
-            form.FindAll("button").Single(x => x.TextContent.Contains("Add branch")).Click();
+            await form.FindAll("button").Single(x => x.TextContent.Contains("Add branch")).ClickAsync();
         await editor.InvokeAsync(() => node.AddBranch(new BranchCondition()));
 
         Assert.Equal(new[] { -1, -2, -3, -4, -5 }, fork.Branches.Select(x => x.NextElementId));
@@ -53,12 +53,12 @@ public class ForkJoinTests : EditorTestContext
         Assert.DoesNotContain(form.FindAll("button"), x => x.TextContent.Contains("Add branch"));
 
         fork.DefaultNextId = fork.Branches[0].NextElementId;
-        form.FindComponents<MudIconButton>()[0].Find("button").Click();
+        await form.FindComponents<MudIconButton>()[0].Find("button").ClickAsync();
         Assert.Equal(5, fork.Branches.Count);
         Assert.Contains(Snackbar.ShownSnackbars, x => x.Severity == Severity.Warning);
 
         for (int i = 4; i > 0; i--)
-            form.FindComponents<MudIconButton>()[i].Find("button").Click();
+            await form.FindComponents<MudIconButton>()[i].Find("button").ClickAsync();
 
         Assert.Equal(new[] { -1, -2 }, fork.Branches.Select(x => x.NextElementId));
         Assert.Equal(WorkflowDesignerSettings.BRANCH_COLORS.Take(2), node.Ports.OfType<OutputPort>().Select(x => x.Color));
@@ -69,8 +69,8 @@ public class ForkJoinTests : EditorTestContext
     {
         var template = new WorkflowTemplate();
         var editor = RenderEditor(template);
-        ClickPalette(editor, nameof(StepTypes.FillFormTask));
-        ClickPalette(editor, nameof(StepTypes.ForkControl));
+        await ClickPalette(editor, nameof(StepTypes.FillFormTask));
+        await ClickPalette(editor, nameof(StepTypes.ForkControl));
         var fork = (ForkControl)template.Elements[1];
         var form = editor.FindComponent<ForkControlForm>();
         Task Choose(int branch, BranchConditionType type) => editor.InvokeAsync(() =>
@@ -89,29 +89,29 @@ public class ForkJoinTests : EditorTestContext
     }
 
     [Fact]
-    public void JoinForm_AddsColouredInputsUpToFive_RemovesThemDownToTwo_AndTogglesWaitingForAnInput()
+    public async Task JoinForm_AddsColouredInputsUpToFive_RemovesThemDownToTwo_AndTogglesWaitingForAnInput()
     {
         var template = new WorkflowTemplate();
         var editor = RenderEditor(template);
-        ClickPalette(editor, nameof(StepTypes.JoinControl));
+        await ClickPalette(editor, nameof(StepTypes.JoinControl));
         var join = (JoinControl)template.Elements[0];
         var node = (JoinControlNode)NodeOf(editor, join);
         var form = editor.FindComponent<JoinControlForm>();
 
         for (int i = 0; i < 4; i++)
-            form.FindAll("button").Single(x => x.TextContent.Contains("Add input")).Click();
+            await form.FindAll("button").Single(x => x.TextContent.Contains("Add input")).ClickAsync();
 
         Assert.Equal(new[] { -1, -2, -3, -4, -5 }, join.PreviousIds);
         Assert.Equal(WorkflowDesignerSettings.BRANCH_COLORS, node.Ports.OfType<InputPort>().Select(x => x.Color));
         Assert.Equal(5, form.FindComponent<MudNumericField<int>>().Instance.Max);
 
-        form.FindComponents<MudToggleIconButton>()[1].Find("button").Click();
+        await form.FindComponents<MudToggleIconButton>()[1].Find("button").ClickAsync();
         Assert.Equal(new[] { -2 }, join.WaitForIds);
-        form.FindComponents<MudToggleIconButton>()[1].Find("button").Click();
+        await form.FindComponents<MudToggleIconButton>()[1].Find("button").ClickAsync();
         Assert.Empty(join.WaitForIds);
 
         for (int i = 4; i > 0; i--)
-            form.FindAll("button[title='Remove input']")[i].Click();
+            await form.FindAll("button[title='Remove input']")[i].ClickAsync();
 
         Assert.Equal(new[] { -1, -2 }, join.PreviousIds);
         Assert.Equal(2, node.Ports.OfType<InputPort>().Count());
