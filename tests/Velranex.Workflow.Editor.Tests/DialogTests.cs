@@ -12,8 +12,6 @@ namespace Velranex.Workflow.Editor.Tests;
 
 public class DialogTests : EditorTestContext
 {
-    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(5);
-
     private IRenderedComponent<MudDialogProvider> provider;
 
     private Task<DialogResult> Open<TDialog>(string parameterName, object value) where TDialog : Microsoft.AspNetCore.Components.IComponent
@@ -52,7 +50,7 @@ public class DialogTests : EditorTestContext
         var added = Open<AddNewParticipantRoleDialog>("WorkflowTemplate", template);
         await Type(0, "Patient");
         await SaveValid();
-        Assert.False((await added.WaitAsync(timeout)).Canceled);
+        Assert.False((await added.WaitAsync(DefaultWaitTimeout)).Canceled);
         Assert.Equal(WorkflowRoleHint.None, template.ParticipantRoles["Patient"]);
 
         var refused = Open<AddNewParticipantRoleDialog>("WorkflowTemplate", template);
@@ -63,7 +61,7 @@ public class DialogTests : EditorTestContext
         await Click("Save");
         Assert.False(refused.IsCompleted);
         await Click("Cancel");
-        Assert.True((await refused.WaitAsync(timeout)).Canceled);
+        Assert.True((await refused.WaitAsync(DefaultWaitTimeout)).Canceled);
         Assert.Equal(new[] { "Nurse", "Patient" }, template.ParticipantRoles.Keys);
         Assert.Equal(WorkflowRoleHint.Staff, template.ParticipantRoles["Nurse"]);
     }
@@ -89,7 +87,7 @@ public class DialogTests : EditorTestContext
         await Type(0, "unit");
         await Type(1, "The unit");
         await Click("Cancel");
-        Assert.True((await duplicate.WaitAsync(timeout)).Canceled);
+        Assert.True((await duplicate.WaitAsync(DefaultWaitTimeout)).Canceled);
         Assert.Equal(new[] { "dose" }, step.ManualParameters.Keys);
 
         form.Render();
@@ -112,13 +110,13 @@ public class DialogTests : EditorTestContext
         await Type(1, "");
         await Type(2, "08:00");
         await Click("Save");
-        await saved.WaitAsync(timeout);
+        await saved.WaitAsync(DefaultWaitTimeout);
         Assert.Equal(new Dictionary<string, object> { { "ElementId", 5 }, { "FixedTime", "08:00" } }, step.Parameters);
 
         var canceled = Open<TimingStepParametersDialog>("TimingStep", step);
         await Type(2, "09:00");
         await Click("Cancel");
-        Assert.True((await canceled.WaitAsync(timeout)).Canceled);
+        Assert.True((await canceled.WaitAsync(DefaultWaitTimeout)).Canceled);
         Assert.Equal("08:00", step.Parameters["FixedTime"]);
     }
 
@@ -142,6 +140,6 @@ public class DialogTests : EditorTestContext
         Assert.Contains(Snackbar.ShownSnackbars, x => x.Severity == Severity.Success);
 
         await Click("Close");
-        Assert.False((await dialog.WaitAsync(timeout)).Canceled);
+        Assert.False((await dialog.WaitAsync(DefaultWaitTimeout)).Canceled);
     }
 }
