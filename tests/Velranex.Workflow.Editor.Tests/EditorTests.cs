@@ -38,6 +38,20 @@ public class EditorTests : EditorTestContext
     }
 
     [Fact]
+    public async Task Canvas_IsShownOnlyOnceTheAnimationsAroundTheEditorHaveEnded()
+    {
+        // Measured mid-animation, the canvas would place every port, and the links on them, off.
+        var animations = JSInterop.SetupModule("./_content/Velranex.Workflow.Editor/Components/WorkflowEditor.razor.js")
+            .SetupVoid("animationsFinished", _ => true);
+        var editor = RenderEditor(new WorkflowTemplate());
+
+        Assert.Empty(editor.FindAll(".diagram-canvas"));
+
+        await editor.InvokeAsync(animations.SetVoidResult);
+        editor.WaitForElement(".diagram-canvas");
+    }
+
+    [Fact]
     public async Task Palette_AddsEveryElementTypeAsItsNode_AndRemovingTheNodeRemovesTheElement()
     {
         var template = new WorkflowTemplate();
