@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
+using Velranex.Core.Views.Components.General.EnumSelect;
 using Velranex.Core.Views.Helpers;
 using Velranex.Core.Views.Layouts;
 using Velranex.Workflow.Editor.Models.Language;
@@ -161,6 +162,14 @@ public class EditorTests : EditorTestContext
         await editor.InvokeAsync(() => DiagramOf(editor).SelectModel(NodeOf(editor, template.Elements[1]), true));
         Assert.Single(editor.FindComponents<StartStepForm>());
         Assert.Empty(editor.FindComponents<ManualTaskForm>());
+
+        // A diary task's stored diary name is what its form shows when the task is selected again.
+        await ClickPalette(editor, nameof(StepTypes.DiaryTask));
+        var diary = (DiaryTask)template.Elements[2];
+        diary.DiaryName = nameof(DiaryName.Sleep);
+        await editor.InvokeAsync(() => DiagramOf(editor).SelectModel(NodeOf(editor, template.Elements[1]), true));
+        await editor.InvokeAsync(() => DiagramOf(editor).SelectModel(NodeOf(editor, diary), true));
+        Assert.Equal(DiaryName.Sleep, editor.FindComponent<EnumSelect<DiaryName, WorkflowEditorLanguageModel>>().Instance.SelectedValue);
     }
 
     [Fact]

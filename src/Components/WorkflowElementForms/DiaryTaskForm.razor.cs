@@ -24,8 +24,8 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
         private DiaryTaskValidator<DiaryTask> diaryTaskValidator = default!;
 
         /// <summary>
-        /// Starts at the enum's default and is never read from Component.DiaryName, so an existing
-        /// diary name is not shown as the selection.
+        /// Read from Component.DiaryName in OnInitializedAsync; stays at the enum's default when no
+        /// diary name is stored yet.
         /// </summary>
         private DiaryName selectedDiary { get; set; }
 
@@ -112,6 +112,8 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
         {
             // Built with Localization so messages come back in the editor's language.
             diaryTaskValidator = new DiaryTaskValidator<DiaryTask>(Localization);
+            if (Enum.TryParse(Component.DiaryName, out DiaryName diary))
+                selectedDiary = diary;
             await base.OnInitializedAsync();
         }
 

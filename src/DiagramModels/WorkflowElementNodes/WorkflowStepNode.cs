@@ -32,7 +32,7 @@ public class WorkflowStepNode : WorkflowElementNode
         Element.NextId = destination.Element.ElementId
             ?? throw new ArgumentException($"Element ID must not be null!");
 
-        base.NodeConnectedToMe(destination, sourcePort, destinationPort);
+        base.ConnectedToNode(destination, sourcePort, destinationPort);
     }
 
     public override void NodeDisconnectedFromMe(WorkflowElementNode source, WorkflowPort sourcePort, WorkflowPort destinationPort)
