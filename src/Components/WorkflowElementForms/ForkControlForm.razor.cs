@@ -38,7 +38,7 @@ public partial class ForkControlForm
     /// <summary>
     /// The validator class for the <see cref="ForkControl"/> workflow element
     /// </summary>
-    private ForkControlValidator<ForkControl> fokrControlValidator = null!;
+    private ForkControlValidator<ForkControl> forkControlValidator = null!;
 
     /// <summary>
     /// Reference to the <see cref="MudForm"/> component
@@ -90,7 +90,7 @@ public partial class ForkControlForm
         // shows the current choice. The result is null when no branch matches or the list is
         // empty, despite the null-forgiving operator.
         DefaultNextBranch = this.Component.Branches.FirstOrDefault(x => x.NextElementId == this.Component.DefaultNextId)!;
-        fokrControlValidator = new ForkControlValidator<ForkControl>(Localization);
+        forkControlValidator = new ForkControlValidator<ForkControl>(Localization);
 
         await base.OnInitializedAsync();
     }
