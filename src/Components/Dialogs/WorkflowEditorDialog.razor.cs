@@ -38,7 +38,7 @@ public class WorkflowEditorDialog : ComponentBase
     private ILocalizationService localizationService { get; set; }
 
     [Inject]
-    private IWorkflowTemplateService WfEditorService { get; set; }
+    private IWorkflowTemplateService WorkflowTemplateService { get; set; }
 
     private void Close()
     {
@@ -103,7 +103,7 @@ public class WorkflowEditorDialog : ComponentBase
     {
         if (await workflowEditor.SaveWorkflow() && WorkflowTemplate != null)
         {
-            await WfEditorService.Create(WorkflowTemplate, response => DefaultErrorProvider.ShowDefaultCreateSuccessMessage(response, PopupService));
+            await WorkflowTemplateService.Create(WorkflowTemplate, response => DefaultErrorProvider.ShowDefaultCreateSuccessMessage(response, PopupService));
         }
     }
 
