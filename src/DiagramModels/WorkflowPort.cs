@@ -1,5 +1,6 @@
 using Blazor.Diagrams.Core.Geometry;
 using Blazor.Diagrams.Core.Models;
+using Velranex.Workflow.Editor.Views.Helpers;
 
 namespace Velranex.Workflow.Editor.Views.DiagramModels;
 
@@ -26,7 +27,7 @@ public class WorkflowPort : PortModel
                         string colorCode = "#FFFFFF",
                         string connectedColorCode = null,
                         string borderColorCode = "#000000",
-                        int borderWidth = 1)
+                        int borderWidth = WorkflowDesignerSettings.PORT_BORDER_WIDTH)
         : base(parent, alignment, position, size)
     {
         this.ShapeType = shapeType;
