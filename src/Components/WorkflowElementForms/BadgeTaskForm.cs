@@ -25,7 +25,7 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
         {
             builder.OpenComponent<MudForm>(0);
             builder.AddAttribute(1, nameof(MudForm.Class), "ma-0 pa-0");
-            builder.AddAttribute(2, nameof(MudForm.Model), (object)Component);
+            builder.AddAttribute(2, nameof(MudForm.Model), Component);
             builder.AddAttribute(3, nameof(MudForm.IsValidChanged), EventCallback.Factory.Create<bool>(this, SetValid));
             // The validator is created in OnInitializedAsync, which runs before the first render,
             // so it is set by the time this delegate is taken.

@@ -39,19 +39,19 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
         {
             builder.OpenComponent<MudForm>(0);
             builder.AddAttribute(1, "Class", "ma-0 pa-0");
-            builder.AddAttribute(2, "Model", (object)Component);
-            builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(SetValid)));
+            builder.AddAttribute(2, "Model", Component);
+            builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, SetValid));
             // MudForm calls this per field with the model and property name; errors it returns
             // mark the field and feed IsValidChanged.
-            builder.AddAttribute(4, "Validation", (object)(Func<object, string, Task<IEnumerable<string>>>)diaryTaskValidator.ValidateValue);
+            builder.AddAttribute(4, "Validation", (Func<object, string, Task<IEnumerable<string>>>)diaryTaskValidator.ValidateValue);
             // Zero means validation runs on every change instead of after a pause, so the valid
             // flag tracks each keystroke.
-            builder.AddAttribute(5, "ValidationDelay", (object)0);
+            builder.AddAttribute(5, "ValidationDelay", 0);
             builder.AddAttribute(6, "ChildContent", (RenderFragment)(formBuilder =>
             {
                 formBuilder.OpenComponent<MudPaper>(7);
                 formBuilder.AddAttribute(8, "Class", "ma-2");
-                formBuilder.AddAttribute(9, "Elevation", (object)0);
+                formBuilder.AddAttribute(9, "Elevation", 0);
                 formBuilder.AddAttribute(10, "ChildContent", (RenderFragment)(paperBuilder =>
                 {
                     paperBuilder.AddContent(11, WorkflowElementFormBaseProperties);
@@ -59,22 +59,22 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
 
                     paperBuilder.OpenComponent<EnumSelect<DiaryName, WorkflowEditorLanguageModel>>(13);
                     paperBuilder.AddAttribute(14, "Class", "py-3");
-                    paperBuilder.AddAttribute(15, "SelectedValue", (object)selectedDiary);
+                    paperBuilder.AddAttribute(15, "SelectedValue", selectedDiary);
                     // Writes both the local selection and the model's string name, so the form
                     // shows what was picked and the model stores it.
                     paperBuilder.AddAttribute(16, "SelectedValueChanged", EventCallback.Factory.Create<DiaryName>(this, (DiaryName diary) => RefreshSelectedDiary(diary)));
                     paperBuilder.AddAttribute(17, "Label", Localization.GetString<WorkflowEditorLanguageModel>(x => x.NodeElements.DiaryTaskElement.DiaryName));
-                    paperBuilder.AddAttribute(18, "Variant", (object)Variant.Outlined);
-                    paperBuilder.AddAttribute(19, "Margin", (object)Margin.Dense);
+                    paperBuilder.AddAttribute(18, "Variant", Variant.Outlined);
+                    paperBuilder.AddAttribute(19, "Margin", Margin.Dense);
                     paperBuilder.CloseComponent();
                     paperBuilder.AddMarkupContent(20, "\r\n\r\n        ");
 
                     paperBuilder.OpenComponent<MudTextField<string>>(21);
                     paperBuilder.AddAttribute(22, "Label", Localization.GetString<WorkflowEditorLanguageModel>(x => x.NodeElements.DiaryTaskElement.Condition));
-                    paperBuilder.AddAttribute(23, "InputType", (object)InputType.Text);
-                    paperBuilder.AddAttribute(24, "Margin", (object)Margin.Dense);
-                    paperBuilder.AddAttribute(25, "Variant", (object)Variant.Outlined);
-                    paperBuilder.AddAttribute(26, "Lines", (object)4);
+                    paperBuilder.AddAttribute(23, "InputType", InputType.Text);
+                    paperBuilder.AddAttribute(24, "Margin", Margin.Dense);
+                    paperBuilder.AddAttribute(25, "Variant", Variant.Outlined);
+                    paperBuilder.AddAttribute(26, "Lines", 4);
                     paperBuilder.AddAttribute(27, "Class", "my-3");
                     paperBuilder.AddAttribute(28, "Value", Component.Condition);
                     // The condition text is written straight into the model; there is no separate

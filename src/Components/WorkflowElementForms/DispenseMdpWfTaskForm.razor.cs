@@ -32,18 +32,18 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
         {
             builder.OpenComponent<MudForm>(0);
             builder.AddAttribute(1, "Class", "ma-0 pa-0");
-            builder.AddAttribute(2, "Model", (object)Component);
-            builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(SetValid)));
+            builder.AddAttribute(2, "Model", Component);
+            builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, SetValid));
             // MudForm runs this per field with the model and property name and collects the
             // messages it returns.
-            builder.AddAttribute(4, "Validation", (object)(Func<object, string, Task<IEnumerable<string>>>)dispenseMdpWfTaskValidator.ValidateValue);
+            builder.AddAttribute(4, "Validation", (Func<object, string, Task<IEnumerable<string>>>)dispenseMdpWfTaskValidator.ValidateValue);
             // Zero delay validates on every change so the valid state is never stale.
-            builder.AddAttribute(5, "ValidationDelay", (object)0);
+            builder.AddAttribute(5, "ValidationDelay", 0);
             builder.AddAttribute(6, "ChildContent", (RenderFragment)(formBuilder =>
             {
                 formBuilder.OpenComponent<MudPaper>(7);
                 formBuilder.AddAttribute(8, "Class", "ma-2");
-                formBuilder.AddAttribute(9, "Elevation", (object)0);
+                formBuilder.AddAttribute(9, "Elevation", 0);
                 formBuilder.AddAttribute(10, "ChildContent", (RenderFragment)(paperBuilder =>
                 {
                     paperBuilder.AddContent(11, WorkflowElementFormBaseProperties);
@@ -55,11 +55,11 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
                     // Marks the select as required in MudForm, so an empty patient role leaves the
                     // form invalid on top of whatever the validator reports.
                     paperBuilder.AddAttribute(16, "Required", true);
-                    paperBuilder.AddAttribute(17, "Variant", (object)Variant.Outlined);
-                    paperBuilder.AddAttribute(18, "Margin", (object)Margin.Dense);
+                    paperBuilder.AddAttribute(17, "Variant", Variant.Outlined);
+                    paperBuilder.AddAttribute(18, "Margin", Margin.Dense);
                     // Matched against the item values; a stored role absent from ParticipantRoles
                     // has no item to show as selected.
-                    paperBuilder.AddAttribute(19, "Value", (object)Component.PatientRole);
+                    paperBuilder.AddAttribute(19, "Value", Component.PatientRole);
                     paperBuilder.AddAttribute(20, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => { Component.PatientRole = value; }));
                     paperBuilder.AddAttribute(21, "ChildContent", (RenderFragment)(selectBuilder =>
                     {
@@ -83,10 +83,10 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
 
                     paperBuilder.OpenComponent<MudTextField<string>>(27);
                     paperBuilder.AddAttribute(28, "Label", Localization.GetString<WorkflowEditorLanguageModel>(x => x.NodeElements.DispenseMdpWfTaskElement.Condition));
-                    paperBuilder.AddAttribute(29, "InputType", (object)InputType.Text);
-                    paperBuilder.AddAttribute(30, "Margin", (object)Margin.Dense);
-                    paperBuilder.AddAttribute(31, "Variant", (object)Variant.Outlined);
-                    paperBuilder.AddAttribute(32, "Lines", (object)4);
+                    paperBuilder.AddAttribute(29, "InputType", InputType.Text);
+                    paperBuilder.AddAttribute(30, "Margin", Margin.Dense);
+                    paperBuilder.AddAttribute(31, "Variant", Variant.Outlined);
+                    paperBuilder.AddAttribute(32, "Lines", 4);
                     paperBuilder.AddAttribute(33, "Class", "my-3");
                     paperBuilder.AddAttribute(34, "Value", Component.Condition);
                     // Edits go straight into the model with no draft copy.

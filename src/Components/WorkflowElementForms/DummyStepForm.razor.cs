@@ -29,16 +29,16 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
         {
             builder.OpenComponent<MudForm>(0);
             builder.AddAttribute(1, "Class", "ma-0 pa-0");
-            builder.AddAttribute(2, "Model", (object)Component);
-            builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(SetValid)));
-            builder.AddAttribute(4, "Validation", (object)(Func<object, string, Task<IEnumerable<string>>>)dummyStepValidator.ValidateValue);
+            builder.AddAttribute(2, "Model", Component);
+            builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, SetValid));
+            builder.AddAttribute(4, "Validation", (Func<object, string, Task<IEnumerable<string>>>)dummyStepValidator.ValidateValue);
             // Validation runs on every change with no pause.
-            builder.AddAttribute(5, "ValidationDelay", (object)0);
+            builder.AddAttribute(5, "ValidationDelay", 0);
             builder.AddAttribute(6, "ChildContent", (RenderFragment)(formBuilder =>
             {
                 formBuilder.OpenComponent<MudPaper>(7);
                 formBuilder.AddAttribute(8, "Class", "ma-2");
-                formBuilder.AddAttribute(9, "Elevation", (object)0);
+                formBuilder.AddAttribute(9, "Elevation", 0);
                 formBuilder.AddAttribute(10, "ChildContent", (RenderFragment)(paperBuilder =>
                 {
                     paperBuilder.AddContent(11, WorkflowElementFormBaseProperties);

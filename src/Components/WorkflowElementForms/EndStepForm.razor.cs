@@ -22,7 +22,7 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
             {
                 formBuilder.OpenComponent<MudPaper>(3);
                 formBuilder.AddAttribute(4, "Class", "ma-2");
-                formBuilder.AddAttribute(5, "Elevation", (object)0);
+                formBuilder.AddAttribute(5, "Elevation", 0);
                 formBuilder.AddAttribute(6, "ChildContent", (RenderFragment)(paperBuilder =>
                 {
                     // Only the shared step fields are shown; an end step has nothing else to edit

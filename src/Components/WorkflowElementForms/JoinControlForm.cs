@@ -25,11 +25,11 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
         {
             builder.OpenComponent<MudForm>(0);
             builder.AddAttribute(1, "Class", "ma-0 pa-0");
-            builder.AddAttribute(2, "Model", (object)Component);
+            builder.AddAttribute(2, "Model", Component);
             builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, SetValid));
             // The validator is built in OnInitializedAsync, which runs before the first render, so
             // it exists by the time this delegate is created.
-            builder.AddAttribute(4, "Validation", (object)new Func<object, string, Task<IEnumerable<string>>>(joinControlValidator.ValidateValue));
+            builder.AddAttribute(4, "Validation", new Func<object, string, Task<IEnumerable<string>>>(joinControlValidator.ValidateValue));
             // A delay of zero validates each change at once instead of waiting for typing to
             // pause.
             builder.AddAttribute(5, "ValidationDelay", 0);
@@ -65,8 +65,8 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
                         int id = i;
                         paperContent.OpenComponent<MudStack>(23);
                         paperContent.AddAttribute(24, "Row", true);
-                        paperContent.AddAttribute(25, "Justify", (Justify?)Justify.SpaceBetween);
-                        paperContent.AddAttribute(26, "AlignItems", (AlignItems?)AlignItems.Center);
+                        paperContent.AddAttribute(25, "Justify", Justify.SpaceBetween);
+                        paperContent.AddAttribute(26, "AlignItems", AlignItems.Center);
                         paperContent.AddAttribute(27, "ChildContent", new RenderFragment(stackContent =>
                         {
                             stackContent.OpenComponent<MudText>(28);
@@ -137,7 +137,7 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms
                     paperContent.CloseElement();
 
                     paperContent.OpenComponent<MudSelect<int>>(73);
-                    paperContent.AddAttribute(74, "SelectedValues", (IEnumerable<int>)Component.DependentIds);
+                    paperContent.AddAttribute(74, "SelectedValues", Component.DependentIds);
                     paperContent.AddAttribute(75, "SelectedValuesChanged", EventCallback.Factory.Create<IEnumerable<int>>(this, new Action<IEnumerable<int>>(OnSelectedValuesChanged)));
                     paperContent.AddAttribute(76, "MultiSelection", true);
                     paperContent.AddAttribute(77, "Clearable", true);

@@ -28,11 +28,11 @@ public class NotificationTemplateStepForm : WorkflowStepFormBase<NotificationTem
     {
         builder.OpenComponent<MudForm>(0);
         builder.AddAttribute(1, "Class", "ma-0 pa-0");
-        builder.AddAttribute(2, "Model", (object)Component);
+        builder.AddAttribute(2, "Model", Component);
         builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, SetValid));
         // Field-level validation is delegated to the FluentValidation-based validator created in
         // OnInitializedAsync.
-        builder.AddAttribute(4, "Validation", (object)(Func<object, string, Task<IEnumerable<string>>>)notificationTemplateStepValidator.ValidateValue);
+        builder.AddAttribute(4, "Validation", (Func<object, string, Task<IEnumerable<string>>>)notificationTemplateStepValidator.ValidateValue);
         // A delay of 0 validates on every change without debouncing.
         builder.AddAttribute(5, "ValidationDelay", 0);
         builder.AddAttribute(6, "ChildContent", (RenderFragment)(formBuilder =>

@@ -94,7 +94,7 @@ public class JoinControlNode : WorkflowElementNode
         // The destination port's position in inputPorts picks which PreviousIds entry takes the
         // source ID.
         this.Element.PreviousIds[inputPorts.IndexOf(destinationPort.Id)] = source.Element.ElementId
-            ?? throw new ArgumentException($"Element ID must not be null!"); ;
+            ?? throw new ArgumentException($"Element ID must not be null!");
 
         base.NodeConnectedToMe(source, sourcePort, destinationPort);
     }

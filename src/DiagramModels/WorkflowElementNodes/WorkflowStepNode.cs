@@ -21,7 +21,7 @@ public class WorkflowStepNode : WorkflowElementNode
         // Records the incoming node as predecessor; a null source ElementId throws before base
         // runs.
         Element.PreviousId = source.Element.ElementId
-            ?? throw new ArgumentException($"Element ID must not be null!"); ;
+            ?? throw new ArgumentException($"Element ID must not be null!");
 
         base.NodeConnectedToMe(source, sourcePort, destinationPort);
     }
