@@ -3,12 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Velranex.Core.Validators.Base;
+using Velranex.Core.Views.Components.General;
+using Velranex.Core.Views.Components.General.EnumSelect;
+using Velranex.Workflow.Editor.Models.Language;
 using Velranex.Workflow.Editor.Validators;
 using Velranex.Workflow.Editor.Views.Components.Dialogs;
 using Velranex.Workflow.Models.ModelResults;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 using Velranex.Workflow.Shared;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 
@@ -25,39 +29,39 @@ public class TimingStepForm : WorkflowStepFormBase<TimingStep>
     /// Sequence numbers must stay fixed per call site so the renderer can diff between renders.
     /// Each loop reuses its own numbers for every item.
     /// </summary>
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<MudForm>(0);
-        __builder.AddAttribute(1, "Class", "ma-0 pa-0");
+        builder.OpenComponent<MudForm>(0);
+        builder.AddAttribute(1, "Class", "ma-0 pa-0");
         // The edited step is the form model, so the validator gets this step as the object passed
         // to ValidateValue.
-        __builder.AddAttribute(2, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(this.Component));
-        __builder.AddAttribute(3, "IsValidChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<bool>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, this.SetValid)));
+        builder.AddAttribute(2, "Model", this.Component);
+        builder.AddAttribute(3, "IsValidChanged", EventCallback.Factory.Create<bool>(this, this.SetValid));
         // The validator is created in OnInitializedAsync, which runs before the first render reads
         // this field.
-        __builder.AddAttribute(4, "Validation", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>((Func<object, string, Task<IEnumerable<string>>>)this.timingStepFormValidator.ValidateValue));
+        builder.AddAttribute(4, "Validation", (Func<object, string, Task<IEnumerable<string>>>)this.timingStepFormValidator.ValidateValue);
         // A delay of zero makes validation run as soon as a value changes, so validity is reported
         // without a pause.
-        __builder.AddAttribute(5, "ValidationDelay", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(0));
-        __builder.AddAttribute(6, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder2 =>
+        builder.AddAttribute(5, "ValidationDelay", 0);
+        builder.AddAttribute(6, "ChildContent", (RenderFragment)(formBuilder =>
         {
-            __builder2.OpenComponent<MudPaper>(7);
-            __builder2.AddAttribute(8, "Class", "ma-2");
-            __builder2.AddAttribute(9, "Elevation", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(0));
-            __builder2.AddAttribute(10, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder3 =>
+            formBuilder.OpenComponent<MudPaper>(7);
+            formBuilder.AddAttribute(8, "Class", "ma-2");
+            formBuilder.AddAttribute(9, "Elevation", 0);
+            formBuilder.AddAttribute(10, "ChildContent", (RenderFragment)(paperBuilder =>
             {
-                __builder3.AddContent(11, this.WorkflowElementFormBaseProperties);
-                __builder3.AddMarkupContent(12, "\r\n\r\n        ");
-                __builder3.OpenElement(13, "div");
-                __builder3.AddAttribute(14, "class", "my-2");
-                __builder3.OpenComponent<MudSelect<int>>(15);
-                __builder3.AddAttribute(16, "Label", "Target ID");
-                __builder3.AddAttribute(17, "AnchorOrigin", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Origin>(MudBlazor.Origin.BottomCenter));
-                __builder3.AddAttribute(18, "Variant", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(MudBlazor.Variant.Outlined));
-                __builder3.AddAttribute(19, "Margin", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Margin>(MudBlazor.Margin.Dense));
-                __builder3.AddAttribute(20, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(this.Component.TargetStepId));
-                __builder3.AddAttribute(21, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<int>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<int>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => this.Component.TargetStepId = __value, this.Component.TargetStepId))));
-                __builder3.AddAttribute(22, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder4 =>
+                paperBuilder.AddContent(11, this.WorkflowElementFormBaseProperties);
+                paperBuilder.AddMarkupContent(12, "\r\n\r\n        ");
+                paperBuilder.OpenElement(13, "div");
+                paperBuilder.AddAttribute(14, "class", "my-2");
+                paperBuilder.OpenComponent<MudSelect<int>>(15);
+                paperBuilder.AddAttribute(16, "Label", "Target ID");
+                paperBuilder.AddAttribute(17, "AnchorOrigin", Origin.BottomCenter);
+                paperBuilder.AddAttribute(18, "Variant", Variant.Outlined);
+                paperBuilder.AddAttribute(19, "Margin", Margin.Dense);
+                paperBuilder.AddAttribute(20, "Value", this.Component.TargetStepId);
+                paperBuilder.AddAttribute(21, "ValueChanged", EventCallback.Factory.Create<int>(this, value => this.Component.TargetStepId = value));
+                paperBuilder.AddAttribute(22, "ChildContent", (RenderFragment)(selectBuilder =>
                 {
                     // Options for the target. The list stays empty when there are no elements.
                     if (this.Elements.Any())
@@ -68,84 +72,81 @@ public class TimingStepForm : WorkflowStepFormBase<TimingStep>
                             // elements are never offered.
                             if (element.ElementId.HasValue && element.GetType() != typeof(StartStep) && element.GetType() != typeof(EndStep) && element.GetType() != typeof(JoinControl) && element.GetType() != typeof(ForkControl))
                             {
-                                int? elementId = element.ElementId;
                                 // The step being edited is left out so it cannot target itself.
-                                int? elementId2 = (Component as WorkflowElement).ElementId;
-                                // This comparison matches only when both ids hold the same value.
                                 // If this step has no id, nothing is excluded, because every
                                 // element here has one.
-                                if (!(elementId.GetValueOrDefault() == elementId2.GetValueOrDefault() & elementId.HasValue == elementId2.HasValue))
+                                if (element.ElementId != Component.ElementId)
                                 {
-                                    __builder4.OpenComponent<MudSelectItem<int>>(23);
+                                    selectBuilder.OpenComponent<MudSelectItem<int>>(23);
                                     // HasValue was checked above, so Value is present here.
-                                    __builder4.AddAttribute(24, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(element.ElementId.Value));
-                                    __builder4.AddAttribute(25, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder5 =>
+                                    selectBuilder.AddAttribute(24, "Value", element.ElementId.Value);
+                                    selectBuilder.AddAttribute(25, "ChildContent", (RenderFragment)(itemBuilder =>
                                     {
                                         // The localized name is used when it is not empty.
                                         // Otherwise the label falls back to the step type's name.
                                         if (element.ElementName != null && !string.IsNullOrEmpty(element.ElementName?.GetLanguageOrFirst(Localization.ChoseLanguage())))
                                         {
-                                            __builder5.AddContent(26, element.ElementName?.GetLanguageOrFirst(Localization.ChoseLanguage()));
+                                            itemBuilder.AddContent(26, element.ElementName?.GetLanguageOrFirst(Localization.ChoseLanguage()));
                                         }
                                         else
                                         {
                                             // StepTypesForElementTypes needs an entry for every
                                             // element type that reaches this point.
-                                            __builder5.AddContent(27, Localization.GetEnumAsString(ViewLogic.EditorService.StepTypesForElementTypes[element.GetType()]));
+                                            itemBuilder.AddContent(27, Localization.GetEnumAsString(ViewLogic.EditorService.StepTypesForElementTypes[element.GetType()]));
                                         }
                                     }));
-                                    __builder4.CloseComponent();
+                                    selectBuilder.CloseComponent();
                                 }
                             }
                         }
                     }
                 }));
-                __builder3.CloseComponent();
-                __builder3.CloseElement();
-                __builder3.AddMarkupContent(28, "\r\n\r\n        ");
-                __builder3.OpenElement(29, "div");
-                __builder3.AddAttribute(30, "class", "my-2");
-                __builder3.OpenComponent<Velranex.Core.Views.Components.General.EnumSelect.EnumSelect<TimingSource, Velranex.Workflow.Editor.Models.Language.WorkflowEditorLanguageModel>>(31);
-                __builder3.AddAttribute(32, "Disabled", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(false));
-                __builder3.AddAttribute(33, "Label", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Localization.GetString((Velranex.Workflow.Editor.Models.Language.WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.TimingSource)));
-                __builder3.AddAttribute(34, "Variant", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(MudBlazor.Variant.Outlined));
+                paperBuilder.CloseComponent();
+                paperBuilder.CloseElement();
+                paperBuilder.AddMarkupContent(28, "\r\n\r\n        ");
+                paperBuilder.OpenElement(29, "div");
+                paperBuilder.AddAttribute(30, "class", "my-2");
+                paperBuilder.OpenComponent<EnumSelect<TimingSource, WorkflowEditorLanguageModel>>(31);
+                paperBuilder.AddAttribute(32, "Disabled", false);
+                paperBuilder.AddAttribute(33, "Label", Localization.GetString((WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.TimingSource));
+                paperBuilder.AddAttribute(34, "Variant", Variant.Outlined);
                 // Source always holds a value, so the plain enum select is used.
-                __builder3.AddAttribute(35, "SelectedValue", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TimingSource>(this.Component.Source));
-                __builder3.AddAttribute(36, "SelectedValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<TimingSource>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<TimingSource>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => this.Component.Source = __value, this.Component.Source))));
-                __builder3.CloseComponent();
-                __builder3.CloseElement();
-                __builder3.AddMarkupContent(37, "\r\n\r\n        ");
-                __builder3.OpenComponent<Velranex.Core.Views.Components.General.VelranexTimeSpan>(38);
-                __builder3.AddAttribute(39, "Label", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Localization.GetString((Velranex.Workflow.Editor.Models.Language.WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.Offset)));
-                __builder3.AddAttribute(40, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TimeSpan>(this.Component.Offset));
-                __builder3.AddAttribute(41, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<TimeSpan>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<TimeSpan>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => this.Component.Offset = __value, this.Component.Offset))));
-                __builder3.CloseComponent();
-                __builder3.AddMarkupContent(42, "\r\n\r\n        ");
-                __builder3.OpenComponent<Velranex.Core.Views.Components.General.EnumSelect.NullableEnumSelect<Periodicity, Velranex.Workflow.Editor.Models.Language.WorkflowEditorLanguageModel>>(43);
-                __builder3.AddAttribute(44, "Disabled", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(false));
-                __builder3.AddAttribute(45, "Label", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Localization.GetString((Velranex.Workflow.Editor.Models.Language.WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.Periodicity)));
-                __builder3.AddAttribute(46, "Variant", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(MudBlazor.Variant.Outlined));
-                __builder3.AddAttribute(47, "Class", "my-3");
+                paperBuilder.AddAttribute(35, "SelectedValue", this.Component.Source);
+                paperBuilder.AddAttribute(36, "SelectedValueChanged", EventCallback.Factory.Create<TimingSource>(this, value => this.Component.Source = value));
+                paperBuilder.CloseComponent();
+                paperBuilder.CloseElement();
+                paperBuilder.AddMarkupContent(37, "\r\n\r\n        ");
+                paperBuilder.OpenComponent<VelranexTimeSpan>(38);
+                paperBuilder.AddAttribute(39, "Label", Localization.GetString((WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.Offset));
+                paperBuilder.AddAttribute(40, "Value", this.Component.Offset);
+                paperBuilder.AddAttribute(41, "ValueChanged", EventCallback.Factory.Create<TimeSpan>(this, value => this.Component.Offset = value));
+                paperBuilder.CloseComponent();
+                paperBuilder.AddMarkupContent(42, "\r\n\r\n        ");
+                paperBuilder.OpenComponent<NullableEnumSelect<Periodicity, WorkflowEditorLanguageModel>>(43);
+                paperBuilder.AddAttribute(44, "Disabled", false);
+                paperBuilder.AddAttribute(45, "Label", Localization.GetString((WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.Periodicity));
+                paperBuilder.AddAttribute(46, "Variant", Variant.Outlined);
+                paperBuilder.AddAttribute(47, "Class", "my-3");
                 // AlignToPeriodStart is nullable, so this select also accepts no value.
-                __builder3.AddAttribute(48, "SelectedValue", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Periodicity?>(this.Component.AlignToPeriodStart));
-                __builder3.AddAttribute(49, "SelectedValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Periodicity?>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Periodicity?>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => this.Component.AlignToPeriodStart = __value, this.Component.AlignToPeriodStart))));
-                __builder3.CloseComponent();
-                __builder3.AddMarkupContent(50, "\r\n\r\n        ");
-                __builder3.OpenComponent<Velranex.Core.Views.Components.General.VelranexTimeSpan>(51);
-                __builder3.AddAttribute(52, "Label", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Localization.GetString((Velranex.Workflow.Editor.Models.Language.WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.PeriodOffset)));
-                __builder3.AddAttribute(53, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TimeSpan>(this.Component.PeriodOffset));
-                __builder3.AddAttribute(54, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<TimeSpan>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<TimeSpan>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => this.Component.PeriodOffset = __value, this.Component.PeriodOffset))));
-                __builder3.CloseComponent();
-                __builder3.AddMarkupContent(55, "\r\n\r\n        ");
-                __builder3.OpenComponent<MudField>(56);
-                __builder3.AddAttribute(57, "Label", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Localization.GetString((Velranex.Workflow.Editor.Models.Language.WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.Parameters)));
-                __builder3.AddAttribute(58, "Variant", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(MudBlazor.Variant.Outlined));
-                __builder3.AddAttribute(59, "AdornmentIcon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((@"<path d=""M0 0h24v24H0z"" fill=""none""/><path d=""M12 4.5C7 4.5 2.73 7.61 1 12c1.73 4.39 6 7.5 11 7.5s9.27-3.11 11-7.5c-1.73-4.39-6-7.5-11-7.5zM12 17c-2.76 0-5-2.24-5-5s2.24-5 5-5 5 2.24 5 5-2.24 5-5 5zm0-8c-1.66 0-3 1.34-3 3s1.34 3 3 3 3-1.34 3-3-1.34-3-3-3z""/>")));
-                __builder3.AddAttribute(60, "Adornment", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Adornment>(MudBlazor.Adornment.End));
+                paperBuilder.AddAttribute(48, "SelectedValue", this.Component.AlignToPeriodStart);
+                paperBuilder.AddAttribute(49, "SelectedValueChanged", EventCallback.Factory.Create<Periodicity?>(this, value => this.Component.AlignToPeriodStart = value));
+                paperBuilder.CloseComponent();
+                paperBuilder.AddMarkupContent(50, "\r\n\r\n        ");
+                paperBuilder.OpenComponent<VelranexTimeSpan>(51);
+                paperBuilder.AddAttribute(52, "Label", Localization.GetString((WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.PeriodOffset));
+                paperBuilder.AddAttribute(53, "Value", this.Component.PeriodOffset);
+                paperBuilder.AddAttribute(54, "ValueChanged", EventCallback.Factory.Create<TimeSpan>(this, value => this.Component.PeriodOffset = value));
+                paperBuilder.CloseComponent();
+                paperBuilder.AddMarkupContent(55, "\r\n\r\n        ");
+                paperBuilder.OpenComponent<MudField>(56);
+                paperBuilder.AddAttribute(57, "Label", Localization.GetString((WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.Parameters));
+                paperBuilder.AddAttribute(58, "Variant", Variant.Outlined);
+                paperBuilder.AddAttribute(59, "AdornmentIcon", @"<path d=""M0 0h24v24H0z"" fill=""none""/><path d=""M12 4.5C7 4.5 2.73 7.61 1 12c1.73 4.39 6 7.5 11 7.5s9.27-3.11 11-7.5c-1.73-4.39-6-7.5-11-7.5zM12 17c-2.76 0-5-2.24-5-5s2.24-5 5-5 5 2.24 5 5-2.24 5-5 5zm0-8c-1.66 0-3 1.34-3 3s1.34 3 3 3 3-1.34 3-3-1.34-3-3-3z""/>");
+                paperBuilder.AddAttribute(60, "Adornment", Adornment.End);
                 // The adornment opens the parameter dialog. The field below only displays the
                 // entries and cannot edit them.
-                __builder3.AddAttribute(61, "OnAdornmentClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, this.EditParameterAsync)));
-                __builder3.AddAttribute(62, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder4 =>
+                paperBuilder.AddAttribute(61, "OnAdornmentClick", EventCallback.Factory.Create<MouseEventArgs>(this, this.EditParameterAsync));
+                paperBuilder.AddAttribute(62, "ChildContent", (RenderFragment)(fieldBuilder =>
                 {
                     // A null or empty parameter collection shows a prompt to add parameters
                     // instead of an empty field.
@@ -155,39 +156,39 @@ public class TimingStepForm : WorkflowStepFormBase<TimingStep>
                         // content is the value's text.
                         foreach (var param in this.Component.Parameters.Keys)
                         {
-                            __builder4.OpenComponent<MudField>(63);
-                            __builder4.AddAttribute(64, "Class", "py-2");
-                            __builder4.AddAttribute(65, "Variant", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(MudBlazor.Variant.Outlined));
-                            __builder4.AddAttribute(66, "Label", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(param));
-                            __builder4.AddAttribute(67, "AdornmentColor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(MudBlazor.Color.Primary));
-                            __builder4.AddAttribute(68, "Margin", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Margin>(MudBlazor.Margin.Dense));
-                            __builder4.AddAttribute(69, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder5 =>
+                            fieldBuilder.OpenComponent<MudField>(63);
+                            fieldBuilder.AddAttribute(64, "Class", "py-2");
+                            fieldBuilder.AddAttribute(65, "Variant", Variant.Outlined);
+                            fieldBuilder.AddAttribute(66, "Label", param);
+                            fieldBuilder.AddAttribute(67, "AdornmentColor", Color.Primary);
+                            fieldBuilder.AddAttribute(68, "Margin", Margin.Dense);
+                            fieldBuilder.AddAttribute(69, "ChildContent", (RenderFragment)(textBuilder =>
                             {
-                                __builder5.AddContent(70, this.Component.Parameters[param].ToString());
+                                textBuilder.AddContent(70, this.Component.Parameters[param].ToString());
                             }));
-                            __builder4.CloseComponent();
+                            fieldBuilder.CloseComponent();
                         }
                     }
                     else
                     {
-                        __builder4.OpenComponent<MudText>(71);
-                        __builder4.AddAttribute(72, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)(__builder5 =>
+                        fieldBuilder.OpenComponent<MudText>(71);
+                        fieldBuilder.AddAttribute(72, "ChildContent", (RenderFragment)(textBuilder =>
                         {
-                            __builder5.AddContent(73, Localization.GetString((Velranex.Workflow.Editor.Models.Language.WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.AddNewParameter));
+                            textBuilder.AddContent(73, Localization.GetString((WorkflowEditorLanguageModel x) => x.NodeElements.TimingStepElement.AddNewParameter));
                         }));
-                        __builder4.CloseComponent();
+                        fieldBuilder.CloseComponent();
                     }
                 }));
-                __builder3.CloseComponent();
-                __builder3.AddMarkupContent(74, "\r\n\r\n        ");
+                paperBuilder.CloseComponent();
+                paperBuilder.AddMarkupContent(74, "\r\n\r\n        ");
                 // The shared step fields come last, after the timing-specific fields.
-                __builder3.AddContent(75, this.WorkflowStepFormBaseProperties);
+                paperBuilder.AddContent(75, this.WorkflowStepFormBaseProperties);
             }));
-            __builder2.CloseComponent();
+            formBuilder.CloseComponent();
         }));
         // The captured form reference lets OnAfterRenderAsync run validation after rendering.
-        __builder.AddComponentReferenceCapture(76, __value => this.Form = (MudForm)__value);
-        __builder.CloseComponent();
+        builder.AddComponentReferenceCapture(76, value => this.Form = (MudForm)value);
+        builder.CloseComponent();
     }
 
 
