@@ -4,7 +4,6 @@ using Velranex.Core.Views.Components.General;
 using Velranex.Core.Views.ViewLogic;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
@@ -20,66 +19,66 @@ namespace Velranex.Workflow.Editor.Views.Components.Dialogs;
 /// </summary>
 public class TimingStepParametersDialog : ComponentBase
 {
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<MudDialog>(0);
-        __builder.AddAttribute(1, "TitleContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
+        builder.OpenComponent<MudDialog>(0);
+        builder.AddAttribute(1, "TitleContent", (RenderFragment)(titleBuilder =>
         {
-            __builder2.OpenComponent<ContentHeader>(2);
-            __builder2.AddAttribute(3, "HeaderText", "TODO: Manual parameters settings");
-            __builder2.CloseComponent();
+            titleBuilder.OpenComponent<ContentHeader>(2);
+            titleBuilder.AddAttribute(3, "HeaderText", "TODO: Manual parameters settings");
+            titleBuilder.CloseComponent();
         }
         ));
-        __builder.AddAttribute(4, "DialogContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
+        builder.AddAttribute(4, "DialogContent", (RenderFragment)(contentBuilder =>
         {
-            __builder2.OpenComponent<MudNumericField<int?>>(5);
-            __builder2.AddAttribute(6, "Label", "TODO: ElementId");
-            __builder2.AddAttribute(7, "Clearable", true);
-            __builder2.AddAttribute(8, "Value", ElementId);
+            contentBuilder.OpenComponent<MudNumericField<int?>>(5);
+            contentBuilder.AddAttribute(6, "Label", "TODO: ElementId");
+            contentBuilder.AddAttribute(7, "Clearable", true);
+            contentBuilder.AddAttribute(8, "Value", ElementId);
             // Clearing the field sets ElementId to null, and Submit then leaves out the ElementId
             // key.
-            __builder2.AddAttribute(9, "ValueChanged", EventCallback.Factory.Create<int?>((object)this, RuntimeHelpers.CreateInferredEventCallback((object)this, new Action<int?>(__value => ElementId = __value), ElementId)));
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(10, "\r\n\r\n        ");
-            __builder2.OpenComponent<MudTextField<string>>(11);
-            __builder2.AddAttribute(12, "Value", TimeSelector);
-            __builder2.AddAttribute(13, "ValueChanged", EventCallback.Factory.Create<string>((object)this, new Action<string>(TimeSelectorChanged)));
-            __builder2.AddAttribute(14, "Label", "TODO: TimeSelector");
-            __builder2.AddAttribute(15, "Clearable", true);
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(16, "\r\n\r\n        ");
-            __builder2.OpenComponent<MudTextField<string>>(17);
-            __builder2.AddAttribute(18, "Value", FixedTime);
-            __builder2.AddAttribute(19, "ValueChanged", EventCallback.Factory.Create<string>((object)this, new Action<string>(FixedTimeChanged)));
-            __builder2.AddAttribute(20, "Label", "TODO: FixedTime");
-            __builder2.AddAttribute(21, "Clearable", true);
-            __builder2.CloseComponent();
+            contentBuilder.AddAttribute(9, "ValueChanged", EventCallback.Factory.Create<int?>(this, value => ElementId = value));
+            contentBuilder.CloseComponent();
+            contentBuilder.AddMarkupContent(10, "\r\n\r\n        ");
+            contentBuilder.OpenComponent<MudTextField<string>>(11);
+            contentBuilder.AddAttribute(12, "Value", TimeSelector);
+            contentBuilder.AddAttribute(13, "ValueChanged", EventCallback.Factory.Create<string>(this, TimeSelectorChanged));
+            contentBuilder.AddAttribute(14, "Label", "TODO: TimeSelector");
+            contentBuilder.AddAttribute(15, "Clearable", true);
+            contentBuilder.CloseComponent();
+            contentBuilder.AddMarkupContent(16, "\r\n\r\n        ");
+            contentBuilder.OpenComponent<MudTextField<string>>(17);
+            contentBuilder.AddAttribute(18, "Value", FixedTime);
+            contentBuilder.AddAttribute(19, "ValueChanged", EventCallback.Factory.Create<string>(this, FixedTimeChanged));
+            contentBuilder.AddAttribute(20, "Label", "TODO: FixedTime");
+            contentBuilder.AddAttribute(21, "Clearable", true);
+            contentBuilder.CloseComponent();
         }
         ));
-        __builder.AddAttribute(22, "DialogActions", (RenderFragment)((RenderTreeBuilder __builder2) =>
+        builder.AddAttribute(22, "DialogActions", (RenderFragment)(actionsBuilder =>
         {
-            __builder2.OpenComponent<MudButton>(23);
-            __builder2.AddAttribute(24, "Variant", Variant.Filled);
-            __builder2.AddAttribute(25, "Color", Color.Primary);
-            __builder2.AddAttribute(26, "OnClick", EventCallback.Factory.Create<MouseEventArgs>((object)this, new Action(Submit)));
-            __builder2.AddAttribute(27, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder3) =>
+            actionsBuilder.OpenComponent<MudButton>(23);
+            actionsBuilder.AddAttribute(24, "Variant", Variant.Filled);
+            actionsBuilder.AddAttribute(25, "Color", Color.Primary);
+            actionsBuilder.AddAttribute(26, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Submit));
+            actionsBuilder.AddAttribute(27, "ChildContent", (RenderFragment)(buttonBuilder =>
             {
-                __builder3.AddContent(28, Localization.GetString<CoreLanguageModel>(x => x.General.Save));
+                buttonBuilder.AddContent(28, Localization.GetString<CoreLanguageModel>(x => x.General.Save));
             }
             ));
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(29, "\r\n\r\n        ");
-            __builder2.OpenComponent<MudButton>(30);
-            __builder2.AddAttribute(31, "OnClick", EventCallback.Factory.Create<MouseEventArgs>((object)this, new Action(Cancel)));
-            __builder2.AddAttribute(32, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder3) =>
+            actionsBuilder.CloseComponent();
+            actionsBuilder.AddMarkupContent(29, "\r\n\r\n        ");
+            actionsBuilder.OpenComponent<MudButton>(30);
+            actionsBuilder.AddAttribute(31, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Cancel));
+            actionsBuilder.AddAttribute(32, "ChildContent", (RenderFragment)(buttonBuilder =>
             {
-                __builder3.AddContent(33, Localization.GetString<CoreLanguageModel>(x => x.General.Cancel));
+                buttonBuilder.AddContent(33, Localization.GetString<CoreLanguageModel>(x => x.General.Cancel));
             }
             ));
-            __builder2.CloseComponent();
+            actionsBuilder.CloseComponent();
         }
         ));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     [CascadingParameter]

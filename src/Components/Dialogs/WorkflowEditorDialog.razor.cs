@@ -5,6 +5,8 @@ using Velranex.Workflow.Editor.Views.Components.Diagram;
 using Velranex.Workflow.Interfaces;
 using Velranex.Workflow.Models.WorkflowElements.Template;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using System.Threading.Tasks;
 
@@ -47,51 +49,51 @@ public class WorkflowEditorDialog : ComponentBase
         MudDialog?.Close(DialogResult.Ok(true));
     }
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<MudDialog>(0);
-        __builder.AddAttribute(1, "DialogContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
+        builder.OpenComponent<MudDialog>(0);
+        builder.AddAttribute(1, "DialogContent", (RenderFragment)(contentBuilder =>
         {
-            __builder2.OpenComponent<WorkflowEditor>(2);
-            __builder2.AddAttribute(3, "WorkflowTemplate", WorkflowTemplate);
+            contentBuilder.OpenComponent<WorkflowEditor>(2);
+            contentBuilder.AddAttribute(3, "WorkflowTemplate", WorkflowTemplate);
             // The editor can hand back a different template instance, and Save sends whichever one
             // this field holds at that moment.
-            __builder2.AddAttribute(4, "WorkflowTemplateChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<WorkflowTemplate>((object)this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback((object)this, (System.Action<WorkflowTemplate>)((WorkflowTemplate __value) => WorkflowTemplate = __value), WorkflowTemplate)));
-            __builder2.AddComponentReferenceCapture(5, (object __value) =>
+            contentBuilder.AddAttribute(4, "WorkflowTemplateChanged", EventCallback.Factory.Create<WorkflowTemplate>(this, value => WorkflowTemplate = value));
+            contentBuilder.AddComponentReferenceCapture(5, value =>
             {
-                workflowEditor = (WorkflowEditor)__value;
+                workflowEditor = (WorkflowEditor)value;
             }
             );
-            __builder2.CloseComponent();
+            contentBuilder.CloseComponent();
         }
         ));
-        __builder.AddAttribute(6, "DialogActions", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) =>
+        builder.AddAttribute(6, "DialogActions", (RenderFragment)(actionsBuilder =>
         {
-            __builder2.OpenComponent<MudButton>(7);
-            __builder2.AddAttribute(8, "DropShadow", false);
-            __builder2.AddAttribute(9, "Variant", Variant.Filled);
-            __builder2.AddAttribute(10, "Color", Color.Primary);
-            __builder2.AddAttribute(11, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, (System.Func<System.Threading.Tasks.Task>)Save));
-            __builder2.AddAttribute(12, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder3) =>
+            actionsBuilder.OpenComponent<MudButton>(7);
+            actionsBuilder.AddAttribute(8, "DropShadow", false);
+            actionsBuilder.AddAttribute(9, "Variant", Variant.Filled);
+            actionsBuilder.AddAttribute(10, "Color", Color.Primary);
+            actionsBuilder.AddAttribute(11, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Save));
+            actionsBuilder.AddAttribute(12, "ChildContent", (RenderFragment)(buttonBuilder =>
             {
-                __builder3.AddContent(13, localizationService.GetString<CoreLanguageModel>((x => x.General.Save)));
+                buttonBuilder.AddContent(13, localizationService.GetString<CoreLanguageModel>(x => x.General.Save));
             }
             ));
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(14, "\r\n        ");
-            __builder2.OpenComponent<MudButton>(15);
-            __builder2.AddAttribute(16, "DropShadow", false);
-            __builder2.AddAttribute(17, "Variant", Variant.Filled);
-            __builder2.AddAttribute(18, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object)this, (System.Action)Close));
-            __builder2.AddAttribute(19, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder3) =>
+            actionsBuilder.CloseComponent();
+            actionsBuilder.AddMarkupContent(14, "\r\n        ");
+            actionsBuilder.OpenComponent<MudButton>(15);
+            actionsBuilder.AddAttribute(16, "DropShadow", false);
+            actionsBuilder.AddAttribute(17, "Variant", Variant.Filled);
+            actionsBuilder.AddAttribute(18, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Close));
+            actionsBuilder.AddAttribute(19, "ChildContent", (RenderFragment)(buttonBuilder =>
             {
-                __builder3.AddContent(20, localizationService.GetString<CoreLanguageModel>((x => x.General.Close)));
+                buttonBuilder.AddContent(20, localizationService.GetString<CoreLanguageModel>(x => x.General.Close));
             }
             ));
-            __builder2.CloseComponent();
+            actionsBuilder.CloseComponent();
         }
         ));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms;
 /// </summary>
 public class WorkflowControlForm : WorkflowControlFormBase<WorkflowControl>
 {
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
     }
 }

@@ -10,8 +10,8 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms;
 /// </summary>
 public class WorkflowElementForm : WorkflowElementFormBase<WorkflowElement>
 {
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.AddContent(0, this.WorkflowElementFormBaseProperties);
+        builder.AddContent(0, this.WorkflowElementFormBaseProperties);
     }
 }

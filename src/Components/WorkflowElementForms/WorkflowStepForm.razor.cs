@@ -8,8 +8,8 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms;
 /// </summary>
 public class WorkflowStepForm : WorkflowStepFormBase<WorkflowStep>
 {
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.AddContent(0, this.WorkflowStepFormBaseProperties);
+        builder.AddContent(0, this.WorkflowStepFormBaseProperties);
     }
 }

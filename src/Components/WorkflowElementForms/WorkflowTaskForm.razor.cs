@@ -8,10 +8,10 @@ namespace Velranex.Workflow.Editor.Views.Components.WorkflowElementForms;
 /// </summary>
 public class WorkflowTaskForm : WorfklowTaskFormBase<WorkflowTask>
 {
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.AddContent(0, this.WorkflowStepFormBaseProperties);
-        __builder.AddMarkupContent(1, "\r\n\r\n");
-        __builder.AddContent(2, this.WorfklowTaskFormBaseProperties);
+        builder.AddContent(0, this.WorkflowStepFormBaseProperties);
+        builder.AddMarkupContent(1, "\r\n\r\n");
+        builder.AddContent(2, this.WorfklowTaskFormBaseProperties);
     }
 }
