@@ -18,4 +18,4 @@ public class InputPort : WorkflowPort
     /// itself.
     /// </summary>
     public override bool CanAttachTo(ILinkable other) => false;
-};
+}

@@ -48,4 +48,4 @@ public class WorkflowPort : PortModel
             _ => throw new Exception("ShapeType is invalid."),
         };
     }
-};
+}

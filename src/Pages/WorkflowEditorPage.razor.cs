@@ -42,4 +42,4 @@ public class WorkflowEditorPage : ComponentBase
         builder.OpenComponent<WorkflowEditor>(0);
         builder.CloseComponent();
     }
-};
+}
